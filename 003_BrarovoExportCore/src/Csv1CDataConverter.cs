@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brarovo.Base.Error;
 using Brarovo.Common.Extensions;
 using Brarovo.Data;
 using Brarovo.Export;
