@@ -18,8 +18,11 @@ namespace Brarovo.Examples
                 case "export":
                     ExportExample.Run(args.Length > 1 ? args[1] : "export");
                     return 0;
+                case "processors":
+                    ProcessorsExample.Run();
+                    return 0;
                 default:
-                    Console.WriteLine("usage: Brarovo.Examples.exe settings | export <folder>");
+                    Console.WriteLine("usage: Brarovo.Examples.exe settings | export <folder> | processors");
                     return 1;
             }
         }

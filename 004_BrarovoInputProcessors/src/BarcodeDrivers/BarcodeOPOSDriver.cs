@@ -22,6 +22,18 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
         
         private static readonly ILog Log = LogFactory.Instance.GetLogger(typeof (BarcodeOPOSDriver));
 
+        public BarcodeOPOSDriver(string name)
+        {
+            Name = name;
+            driver = new OPOSScannerClass();
+            iDriver = driver;
+            iEvents = driver;
+            iEvents.DataEvent += driver_DataEvent;
+            iEvents.ErrorEvent += driver_ErrorEvent;
+            iEvents.DirectIOEvent += driver_DirectIOEvent;
+            iEvents.StatusUpdateEvent += driver_StatusUpdateEvent;
+        }
+
         public override bool Enabled
         {
             get

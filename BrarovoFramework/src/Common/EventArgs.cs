@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarovo.Framework.Common
+{
+	/// <summary>
+	/// Аргументы события с одним значением.
+	/// </summary>
+	public class EventArgs<T> : EventArgs
+	{
+		public EventArgs(T value)
+		{
+			Value = value;
+		}
+
+		public T Value { get; private set; }
+	}
+
+	public static class ListExtensions
+	{
+		/// <summary>
+		/// Заменяет содержимое списка элементами <paramref name="items"/>.
+		/// </summary>
+		public static void Set<T>(this List<T> list, IEnumerable<T> items)
+		{
+			list.Clear();
+			list.AddRange(items);
+		}
+	}
+}
