@@ -21,8 +21,11 @@ namespace Brarovo.Examples
                 case "processors":
                     ProcessorsExample.Run();
                     return 0;
+                case "grid":
+                    GridExample.Run();
+                    return 0;
                 default:
-                    Console.WriteLine("usage: Brarovo.Examples.exe settings | export <folder> | processors");
+                    Console.WriteLine("usage: Brarovo.Examples.exe settings | export <folder> | processors | grid");
                     return 1;
             }
         }

@@ -33,7 +33,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 
 			string xmlDoc  = Serializer.GetXmlText(data, context, SerializationFormatSettings.Default);
 			var rGridClipBoard = new BrarovoGridXMLClipBoard(xmlDoc);
-			Clipboard.SetDataObject(rGridClipBoard);
+			Clipboard.SetDataObject(new DataObject(rGridClipBoard));
 		}
 
 		public BrarovoClipboardData LoadFromClipboard()

@@ -28,3 +28,19 @@ namespace Brarovo.Framework.Common
 		}
 	}
 }
+
+namespace Brarovo.Framework.Common
+{
+	using System.Linq;
+
+	public static class ObjectExtensions
+	{
+		/// <summary>
+		/// Значение не равно ни одному из <paramref name="values"/>.
+		/// </summary>
+		public static bool NotIn<T>(this T value, params T[] values)
+		{
+			return !values.Contains(value);
+		}
+	}
+}
