@@ -75,7 +75,7 @@ namespace Brarovo.Troubleshooter.Client {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0} Абсолютный путь: {1}.
+        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0}.
         /// </summary>
         public static string CreateDirectoryArgumentException {
             get {
@@ -84,7 +84,7 @@ namespace Brarovo.Troubleshooter.Client {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0} Абсолютный путь: {1}.
+        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0}.
         /// </summary>
         public static string CreateDirectoryIOException {
             get {
@@ -93,7 +93,7 @@ namespace Brarovo.Troubleshooter.Client {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0} Абсолютный путь: {1}.
+        ///   Ищет локализованную строку, похожую на Произошла ошибка при создании директории: {0}.
         /// </summary>
         public static string CreateDirectoryUnauthorizedAccessException {
             get {

@@ -5,7 +5,7 @@ using System.Windows;
 using JetBrains.Annotations;
 using Brarovo.Framework.Common;
 using Brarovo.Framework.Common.ObjectPaths;
-using Brarovo.Framework.Common.ObjectPaths.ObjectPath;
+using static Brarovo.Framework.Common.ObjectPaths.ObjectPath;
 using Brarovo.Troubleshooter.Core.Contracts;
 
 namespace Brarovo.Troubleshooter.Client.ViewModel
