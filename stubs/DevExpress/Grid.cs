@@ -220,7 +220,7 @@ namespace DevExpress.XtraGrid.Views.Base
             return IsValidRowHandle(rowHandle) ? GetListValue(GetDataSourceRowIndex(rowHandle), column) : null;
         }
 
-        private object GetListValue(int index, GridColumn column)
+        protected object GetListValue(int index, GridColumn column)
         {
             var row = List[index];
             var property = column.UnboundType == UnboundColumnType.Bound ? TypeDescriptor.GetProperties(row)[column.FieldName] : null;
@@ -284,7 +284,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             var group = GroupColumn;
             if (group == null || !IsValidRowHandle(rowHandle))
                 return GridControl.InvalidRowHandle;
-            var values = Enumerable.Range(0, rowHandle + 1).Select(h => GetRowCellValue(h, group)).ToList();
+            var values = RowOrder().Take(rowHandle + 1).Select(index => GetListValue(index, group)).ToList();
             return -(values.Where((value, h) => h == 0 || !Equals(value, values[h - 1])).Count());
         }
 
