@@ -2,10 +2,14 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Reactive.Linq;
 using System.ServiceModel;
+using System.Text;
 using log4net;
 using Brarovo.Troubleshooter.Client;
 using Brarovo.Troubleshooter.Client.Helpers;
+using Brarovo.Troubleshooter.Core.Multicast;
 using Brarovo.Troubleshooter.Service;
 using Xunit;
 
@@ -82,6 +86,19 @@ namespace Brarovo.Tests
 
             Assert.EndsWith(" (1).zip", file);
             Assert.All(Directory.GetFiles(output).Where(name => !name.EndsWith(" (1).zip")), name => Assert.Equal("kept", File.ReadAllText(name)));
+        }
+
+        [Fact]
+        public void ListenerHearsTheServiceAnnouncement()
+        {
+            var listener = new MulticastServer("224.7.8.9", 18511);
+            listener.Start();
+
+            Program.Announce(IPAddress.Parse("127.0.0.2"), "Касса", new IPEndPoint(IPAddress.Parse("224.7.8.9"), 18511));
+
+            var buf = listener.GetSocketData(10000).FirstAsync().Wait();
+            Assert.Equal("127.0.0.2", new IPAddress(buf.Take(4).ToArray()).ToString());
+            Assert.Equal("Касса", Encoding.UTF8.GetString(buf, 8, BitConverter.ToInt32(buf, 4)));
         }
 
         [Fact]

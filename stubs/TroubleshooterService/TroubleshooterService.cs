@@ -107,8 +107,9 @@ namespace Brarovo.Troubleshooter.Service
         }
 
         /// <summary>
-        /// Sends 4 bytes of IPv4, the name's length as Int32 and the UTF-8 name to the group, from
-        /// the service's own address with TTL 0, so that nothing leaves the machine.
+        /// Sends 4 bytes of IPv4 (the service's own address), the name's length as Int32 and the UTF-8
+        /// name to the group on the default interface with TTL 0, so that the datagram is looped back
+        /// to this machine's members and nothing leaves the machine.
         /// </summary>
         public static void Announce(IPAddress address, string computerName, IPEndPoint group)
         {
@@ -116,7 +117,6 @@ namespace Brarovo.Troubleshooter.Service
             var payload = address.GetAddressBytes().Concat(BitConverter.GetBytes(name.Length)).Concat(name).ToArray();
             using (var udp = new UdpClient(AddressFamily.InterNetwork))
             {
-                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, address.GetAddressBytes());
                 udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, 0);
                 udp.Send(payload, payload.Length, group);
             }
