@@ -431,9 +431,10 @@ namespace DevExpress.XtraGrid.Views.Printing
                 SetDefaultBrickStyle(Graph, Bricks["Row"]);
                 foreach (var info in Columns)
                 {
-                    var editor = info.Column.ColumnEdit ?? (View.GetRowCellValue(rowHandle, info.Column) is bool ? new RepositoryItemCheckEdit() : (RepositoryItem)new RepositoryItemTextEdit());
+                    var value = View.GetRowCellValue(rowHandle, info.Column);
+                    var editor = info.Column.ColumnEdit ?? (value is bool ? new RepositoryItemCheckEdit() : (RepositoryItem)new RepositoryItemTextEdit());
                     var bounds = new Rectangle(info.Bounds.X, Y, info.Bounds.Width, RowHeight);
-                    PrintRowCell(rowHandle, new GridCellInfo(info.Column, rowHandle, View.GetRowCellValue(rowHandle, info.Column), editor), bounds);
+                    PrintRowCell(rowHandle, new GridCellInfo(info.Column, rowHandle, value, editor), bounds);
                 }
                 Y += RowHeight;
                 var group = View.GetParentRowHandle(rowHandle);
