@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using Brarovo.Framework.Common.CardProcessor;
 using Brarovo.Framework.Windows;
 using Brarovo.Input.Processors;
+using Brarovo.Input.Processors.BarcodeDrivers;
 using OposScanner_1_8_Lib;
 using Xunit;
 
@@ -26,7 +27,7 @@ namespace Brarovo.Tests
         public void BarcodeProcessorDeliversOposScansAndErrorsWhileAttached()
         {
             var names = new List<string> { "Test-" + Guid.NewGuid(), "Test-" + Guid.NewGuid() };
-            var config = new Config { OPOSBarcodeScanerName = names, ComBarcodeScanerPort = new List<string>() };
+            var config = new Config { OPOSBarcodeScanerName = names };
             var processor = new BarcodeProcessor();
             var scans = new List<MagnetTrackData>();
             var failures = new List<object>();
@@ -58,6 +59,16 @@ namespace Brarovo.Tests
             Assert.False(processor.CheckIsActive(new Config { OPOSBarcodeScanerName = new List<string>(), ComBarcodeScanerPort = new List<string>() }));
             Assert.True(processor.CheckIsActive(new Config { ComBarcodeScanerPort = new List<string> { "COM1" } }));
             Assert.True(processor.CheckIsActive(new Config { UseKeyboardBarcodeScaner = true }));
+        }
+
+        [Fact]
+        public void KeyboardDriverKeepsCardKeysInTypedOrder()
+        {
+            var driver = new BarcodeKeyboardDriver(true, new[] { WinApi.VK_SHIFT, 'A', 'B' }, new int[] { 'B', 'C' }, 100);
+            Func<string, short[]> keys = name => (short[])typeof(BarcodeKeyboardDriver).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(driver);
+
+            Assert.Equal(new short[] { 0x141, 0x42 }, keys("cardPrefixKeys"));
+            Assert.Equal(new short[] { 0x42, 0x43 }, keys("cardSuffixKeys"));
         }
 
         // Mono's WindowsBase leaves MSG's members unimplemented, so ProcessMessage, which reads

@@ -52,7 +52,7 @@ namespace Brarovo.Input.Processors
          {
              Log.Info("Configurate");
              ClearDrivers();
-             foreach (var b in config.OPOSBarcodeScanerName)
+             foreach (var b in config.OPOSBarcodeScanerName ?? new List<string>())
              {
                  BarcodeOPOSDriver driver = new BarcodeOPOSDriver(b);
                  driver.BarcodeScanned += driver_BarcodeScanned;
@@ -60,7 +60,7 @@ namespace Brarovo.Input.Processors
                  drivers.Add(driver);
                  Log.Info("Add Driver " + driver.Name);
              }
-             foreach (var c in config.ComBarcodeScanerPort)
+             foreach (var c in config.ComBarcodeScanerPort ?? new List<string>())
              {
                  BarcodeComDriver driver = new BarcodeComDriver(c);
                  driver.CardRollStarted += driver_CardRollStarted;

@@ -171,6 +171,13 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
                         OnCardRollFailed(this, new Framework.Common.EventArgs<object>(Front.Localization.Resources.InputProcessorsLocalResources.ConnectionError));
                         return;
                     }
+
+                    Log.Error("Read error = " + exc.Message, exc);
+                    lock (lockObject)
+                    {
+                        ClearBuffer();
+                    }
+                    return;
                 }
             }
             else if (e.EventType == SerialData.Eof)
@@ -198,7 +205,7 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
             }
 
             OnCardRollCompleted(this, System.EventArgs.Empty);
-            OnBarcodeScanned("<ComDriver portName=" + port.PortName + "/>", barcode);
+            OnBarcodeScanned("<ComDriver portName=" + comPort + "/>", barcode);
         }
 
         private void port_ErrorReceived([NotNull] object sender, SerialErrorReceivedEventArgs e)

@@ -65,7 +65,7 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
             else
             {
                 bool hasModifier = false;
-                foreach (int virtualKey in virtualKeys.Reverse())
+                foreach (int virtualKey in virtualKeys)
                 {
                     if (virtualKey == ShiftVirtualKey)
                     {
@@ -116,7 +116,7 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
                 bufferingTimer != IntPtr.Zero && msg.wParam == bufferingTimer && msg.hwnd == IntPtr.Zero)
             {
                 lock (lockObject)
-                    ResetBuffering();
+                    StopBuffering();
                 
                 OnCardRollFailed(this, new EventArgs<object>(string.Empty));
                 return;
