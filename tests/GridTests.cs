@@ -93,12 +93,14 @@ namespace Brarovo.Tests
         public void PasteCellWritesFocusedCellWhenTypeFits()
         {
             var loader = new BrarovoGridClipboardDataCellLoader();
-            view.DataSource = rows;
             view.FocusedRowHandle = 2;
             view.FocusedColumn = view.Columns["Price"];
 
             Assert.Equal(new[] { 2 }, loader.LoadData(Data(new Dictionary<string, object> { { "price", 7m } }), view.GridClipboard, view));
             loader.LoadData(Data(new Dictionary<string, object> { { "price", "text" } }), view.GridClipboard, view);
+            loader.LoadData(Data(new Dictionary<string, object> { { "price", null } }), view.GridClipboard, view);
+            view.FocusedColumn = view.Columns.AddField("Unbound");
+            loader.LoadData(Data(new Dictionary<string, object> { { "price", 8m } }), view.GridClipboard, view);
 
             Assert.Equal(7m, rows[2].Price);
         }

@@ -50,9 +50,11 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid
 			var itemCheckEdit = defaultEditor as RepositoryItemCheckEdit;
 			if (itemCheckEdit != null)
 			{
-				itemCheckEdit.DisplayValueChecked = Resources.Yes;
-				itemCheckEdit.DisplayValueUnchecked = Resources.No;
-				return itemCheckEdit;
+				var exportCheckEdit = new RepositoryItemCheckEdit();
+				exportCheckEdit.Assign(itemCheckEdit);
+				exportCheckEdit.DisplayValueChecked = Resources.Yes;
+				exportCheckEdit.DisplayValueUnchecked = Resources.No;
+				return exportCheckEdit;
 			}
 
 			// other controls except textbox no need to process

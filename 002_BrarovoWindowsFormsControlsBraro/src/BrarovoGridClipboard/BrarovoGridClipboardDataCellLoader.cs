@@ -12,7 +12,8 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 	{
 		protected override object CreateObject(Type gridDataSourceType, Dictionary<string, object> record)
 		{
-			var current = Activator.CreateInstance(gridDataSourceType, true);
+			var newRecord = Activator.CreateInstance(gridDataSourceType, true);
+			var current = newRecord;
 
 			try
 			{
@@ -34,9 +35,9 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 			}
 			finally
 			{
-				if (current is IClipboardDataRecord)
+				if (newRecord is IClipboardDataRecord)
 				{
-					(current as IClipboardDataRecord).ClipboardEndPasteRecord();
+					(newRecord as IClipboardDataRecord).ClipboardEndPasteRecord();
 				}
 			}
 		}
@@ -56,7 +57,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 						FocusedRowHandle = gridView.FocusedRowHandle
 					};
 
-					Type[] gridSourceTypes = gridDataSource.GetType().GetGenericArguments();
+					Type[] gridSourceTypes = GetDataSource().GetType().GetGenericArguments();
 
 					foreach (object item in pastedRecords)
 					{
@@ -69,7 +70,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 
 						Type type = instanceType ?? gridSourceTypes[0];
 
-						if (type.GetProperty(gridView.FocusedColumn.FieldName).PropertyType == operationInfo.Item.GetType())
+						if (operationInfo.Item != null && type.GetProperty(gridView.FocusedColumn.FieldName)?.PropertyType == operationInfo.Item.GetType())
 						{
 							Brarovo.Framework.UI.Common.ReflectionHelper.SetProperty(
 								gridDataSource[gridView.GetDataSourceRowIndex(gridView.FocusedRowHandle)], 

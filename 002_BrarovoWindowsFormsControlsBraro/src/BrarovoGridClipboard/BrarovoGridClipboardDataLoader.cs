@@ -82,6 +82,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 			{
 				focusedRowHandle = 0;
 			}
+			focusedRowHandle = Math.Max(0, gridView.GetDataSourceRowIndex(focusedRowHandle));
 
 			if (gridView.DataSource is IList gridDataSource)
 			{
@@ -146,7 +147,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 			}
 		}
 
-		private object GetDataSource()
+		protected object GetDataSource()
 		{
 			object dataSource = gridView.DataSource;
 			if (dataSource is BindingSource)
