@@ -177,7 +177,7 @@ namespace BrarovoExport.Core
 				var i = 0;
 				foreach (var item in streamCache)
 				{
-					if(i++ > MaxCommentItemCount)
+					if(i++ >= MaxCommentItemCount)
 					{
 						comment += "...";
 						break;
