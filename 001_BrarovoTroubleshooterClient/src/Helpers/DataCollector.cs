@@ -97,16 +97,17 @@ namespace Brarovo.Troubleshooter.Client.Helpers
             try
 			{
 				fileName = SetOutputDirectoryWithFileName(collectDataResult.OutputFileName);
-				using ( var fileStream = new FileStream(fileName, FileMode.CreateNew, FileAccess.Write, FileShare.None, 4096,
-					FileOptions.WriteThrough) )
+				using ( collectDataResult.OutputFileStream )
 				{
-					using ( collectDataResult.OutputFileStream )
+					using ( var fileStream = new FileStream(fileName, FileMode.CreateNew, FileAccess.Write, FileShare.None, 4096,
+						FileOptions.WriteThrough) )
 						collectDataResult.OutputFileStream.CopyTo(fileStream);
 				}
 			}
 			catch ( Exception e )
 			{
 				log.Error(String.Format("Zip file '{0}' not writed to output. {1}", fileName, e.GetBaseException().Message), e);
+				return String.Empty;
 			}
 			return fileName;
 		}
@@ -122,12 +123,16 @@ namespace Brarovo.Troubleshooter.Client.Helpers
 				{
 					foreach ( var collectDataResult in collectDataResults )
 						ZipHelper.AddEntry(zipArchive, collectDataResult.OutputFileName, collectDataResult.OutputFileStream);
-					collectDataResults.ForEach(dr => dr.OutputFileStream.Dispose());
 				}
 			}
 			catch ( Exception e )
 			{
 				log.Error(String.Format("General zip file '{0}' not writed to output. {1}", fileName, e.GetBaseException().Message), e);
+				return String.Empty;
+			}
+			finally
+			{
+				collectDataResults.ForEach(dr => dr.OutputFileStream.Dispose());
 			}
 			return fileName;
 		}

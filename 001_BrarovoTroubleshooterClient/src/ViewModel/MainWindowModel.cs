@@ -187,16 +187,20 @@ namespace Brarovo.Troubleshooter.Client.ViewModel
 						ExplorerHelper.OpenFolderAndSelectFiles(task.Result);
 					}
 				})
-				.ContinueWith(_ =>
+				.ContinueWith(task =>
 				{
 					progressDialog.Dispose();
 					EnableCommands();
+					if (task.IsFaulted)
+					{
+						log.Error(task.Exception.GetBaseException().Message, task.Exception);
+					}
 				}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		private void ChooseOutputDir()
 		{
-			var ofd = new FolderBrowserDialog
+			using var ofd = new FolderBrowserDialog
 			{
 				Description = Resources.OutputDirSelectionDialogDescription,
 				SelectedPath = OutputDir
