@@ -10,7 +10,7 @@ using BrarovoExport.Core;
 namespace Brarovo.Examples
 {
     /// <summary>
-    /// 003: sales, session orders and a cash flow of two departments exported to CSV files for 1C.
+    /// Sales, session orders and a cash flow of two departments exported to CSV files for 1C.
     /// </summary>
     internal static class ExportExample
     {

@@ -12,7 +12,7 @@ using Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard;
 namespace Brarovo.Examples
 {
     /// <summary>
-    /// 002: a grid over three products copies two rows, pastes them, pastes one cell and exports.
+    /// A grid over three products copies two rows, pastes them, pastes one cell and exports.
     /// </summary>
     internal static class GridExample
     {

@@ -7,7 +7,7 @@ using OposScanner_1_8_Lib;
 namespace Brarovo.Examples
 {
     /// <summary>
-    /// 004: the host configures a barcode processor with two OPOS scanners, which scan and fail.
+    /// The host configures a barcode processor with two OPOS scanners, which scan and fail.
     /// </summary>
     internal static class ProcessorsExample
     {

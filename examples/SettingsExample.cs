@@ -6,7 +6,7 @@ using Brarovo.UI;
 namespace Brarovo.Examples
 {
     /// <summary>
-    /// 006: a host form opens the system-settings tab; it closes itself after five seconds.
+    /// A host form opens the system-settings tab; it closes itself after five seconds.
     /// </summary>
     internal static class SettingsExample
     {
