@@ -77,8 +77,8 @@ namespace Brarovo.Troubleshooter.Client
                         byte[] ipBytes = new byte[4];
                         Array.Copy(buf, ipBytes, 4);
                         IPAddress ipAddress = new IPAddress(ipBytes);
-                        int computerNamelength = BitConverter.ToInt32(buf, 4);
-                        string computerName = Encoding.UTF8.GetString(buf, 8, computerNamelength);
+                        int computerNameLength = BitConverter.ToInt32(buf, 4);
+                        string computerName = Encoding.UTF8.GetString(buf, 8, computerNameLength);
                         return Tuples.Pair(ipAddress.ToString(), computerName);
                     }))
                 .Subscribe(ProcessComputerInfo);
@@ -95,8 +95,8 @@ namespace Brarovo.Troubleshooter.Client
             {
                 return false;
             }
-            int computerNamelength = BitConverter.ToInt32(buf, 4);
-            return computerNamelength >= 0 && computerNamelength <= buf.Length - 8;
+            int computerNameLength = BitConverter.ToInt32(buf, 4);
+            return computerNameLength >= 0 && computerNameLength <= buf.Length - 8;
         }
 
         private void ProcessComputerInfo(Pair<string, string> computer)

@@ -65,10 +65,8 @@ namespace Brarovo.Troubleshooter.Client.Helpers
 			try
 			{
 				var stream = ServiceCaller.Call<ITroubleshooterWcfService, Stream>(service =>
-				{
-					var request1 = new CollectDataRequest {FromDate = fromDate, ToDate = toDate, DataCollectorsId = request.CollectorsId};
-					return service.CollectData(request1);
-				}, request.IpAddress);
+					service.CollectData(new CollectDataRequest {FromDate = fromDate, ToDate = toDate, DataCollectorsId = request.CollectorsId}),
+					request.IpAddress);
 				log.InfoFormat("{0} is collected", request.ComputerName);
 			    var outputFileName = string.Format(OutputFileNameFormat, request.ComputerName, fromDate, toDate, DateTime.Now);
 				return new CollectDataResult(outputFileName, stream);
@@ -145,8 +143,8 @@ namespace Brarovo.Troubleshooter.Client.Helpers
 
 			while ( File.Exists(fullFileName) )
 			{
-				var fileIndextext = string.Format(" ({0})", needInsertIndex);
-				fullFileName = Path.Combine(fullOutputDir, outputFileName.Insert(outputFileName.Length - 4, fileIndextext));
+				var fileIndexText = string.Format(" ({0})", needInsertIndex);
+				fullFileName = Path.Combine(fullOutputDir, outputFileName.Insert(outputFileName.Length - 4, fileIndexText));
 				needInsertIndex++;
 			}
 

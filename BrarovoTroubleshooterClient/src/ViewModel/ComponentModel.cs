@@ -102,7 +102,7 @@ namespace Brarovo.Troubleshooter.Client.ViewModel
             var component = (ComponentModel) dependencyObject;
             // Null comes from a partial collector selection, so the collectors are left as they
             // are.
-            var isSelected = ((ComponentModel) dependencyObject).IsSelected;
+            var isSelected = component.IsSelected;
             if (!isSelected.HasValue)
             {
                 return;

@@ -75,14 +75,14 @@ namespace Brarovo.Troubleshooter.Client.ViewModel
 			childIsSelectedPath.StartTrackingChanges( this );
 		}
 
-		private void childIsSelectedPath_PathDataChanged( Path path, DependencyObject dependencyobject )
+		private void childIsSelectedPath_PathDataChanged( Path path, DependencyObject dependencyObject )
 		{
-			var installedCompoenents = Components.Where( model => model.IsInstalled ).ToList();
-			var selectedItemsCount = installedCompoenents.Count( component => component.IsSelected == true );
-			if ( selectedItemsCount == installedCompoenents.Count )
+			var installedComponents = Components.Where( model => model.IsInstalled ).ToList();
+			var selectedItemsCount = installedComponents.Count( component => component.IsSelected == true );
+			if ( selectedItemsCount == installedComponents.Count )
 				IsSelected = true;
 			else
-				IsSelected = selectedItemsCount == 0 && !installedCompoenents.Any( component => component.IsSelected == null )
+				IsSelected = selectedItemsCount == 0 && !installedComponents.Any( component => component.IsSelected == null )
 					? false
 					: (bool?) null;
 		}

@@ -200,18 +200,17 @@ namespace Brarovo.Troubleshooter.Client.ViewModel
 
 		private void ChooseOutputDir()
 		{
-			using var ofd = new FolderBrowserDialog
+			using var folderDialog = new FolderBrowserDialog
 			{
 				Description = Resources.OutputDirSelectionDialogDescription,
 				SelectedPath = OutputDir
 			};
-			DialogResult dlgResult = ofd.ShowDialog();
 
-			if (dlgResult != System.Windows.Forms.DialogResult.OK)
+			if (folderDialog.ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
-			OutputDir = ofd.SelectedPath;
+			OutputDir = folderDialog.SelectedPath;
 			Settings.Default.OutputDir = OutputDir;
 			Settings.Default.Save();
 		}
