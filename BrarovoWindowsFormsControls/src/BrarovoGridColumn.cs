@@ -13,7 +13,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid
 		public const string FormatAmountZeroAsBlank = "0.000;-0.000;\"\"";
 		public const string FormatAmountZeroAsDash = "0.000;-0.000;-";
 
-		#region IBrarovoGridCopyPasteColumn
+		#region IBrarovoGridClipboardColumn
 
 		private string id;
 		[Category("Brarovo properties")]
@@ -54,7 +54,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid
 		{
 			get { return this; }
 		}
-		#endregion IBrarovoGridCopyPasteColumn
+		#endregion IBrarovoGridClipboardColumn
 	}
 
 	public class BrarovoGridColumnCollection : GridColumnCollection

@@ -47,7 +47,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 
 			var listIndex = new List<int>();
 
-			if (gridView.DataSource as IList is IList gridDataSource)
+			if (gridView.DataSource is IList gridDataSource)
 			{
 				if (gridView.IsValidRowHandle(gridView.FocusedRowHandle) && gridView.FocusedColumn != null)
 				{

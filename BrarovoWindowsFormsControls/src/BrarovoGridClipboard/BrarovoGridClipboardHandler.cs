@@ -32,8 +32,7 @@ namespace Brarovo.Windows.Forms.Controls.BrarovoGrid.BrarovoGridClipboard
 			var context = new DefaultSerializationContext(true);
 
 			string xmlDoc  = Serializer.GetXmlText(data, context, SerializationFormatSettings.Default);
-			var rGridClipBoard = new BrarovoGridXMLClipBoard(xmlDoc);
-			Clipboard.SetDataObject(new DataObject(rGridClipBoard));
+			Clipboard.SetDataObject(new DataObject(new BrarovoGridXMLClipBoard(xmlDoc)));
 		}
 
 		public BrarovoClipboardData LoadFromClipboard()
