@@ -290,11 +290,11 @@ namespace BrarovoExport.Core
 				exportStreamInfo.DocumentItemCount += 1;
 				return exportStreamInfo.Stream;
 			}
-			var info2 = new ExportFileInfo { FileName = fileName, Stream = TryCreateStreamWriter(fileName), DocumentCount = 1, DocumentItemCount = 1};
-			streamCache.Add(info2);
-			exportStreams.Add(doc, info2.Stream);
-			info2.Stream.WriteLine(GetExportHeader(data.HeadersInfo));
-			return info2.Stream;
+			var newStreamInfo = new ExportFileInfo { FileName = fileName, Stream = TryCreateStreamWriter(fileName), DocumentCount = 1, DocumentItemCount = 1};
+			streamCache.Add(newStreamInfo);
+			exportStreams.Add(doc, newStreamInfo.Stream);
+			newStreamInfo.Stream.WriteLine(GetExportHeader(data.HeadersInfo));
+			return newStreamInfo.Stream;
 		}
 
 	    private StreamWriter TryCreateStreamWriter(string fullFileName)
@@ -305,7 +305,7 @@ namespace BrarovoExport.Core
 	        }
 	        catch (IOException ex)
 	        {
-	            var exception = new BrarovoException(string.Format(Properties.Resources.UnabaleToExportToFileErrorMEssage, fullFileName));
+	            var exception = new BrarovoException(string.Format(Properties.Resources.UnableToExportToFileErrorMessage, fullFileName));
                 log.Error(ex);
 	            throw exception;
 	        }
@@ -376,7 +376,7 @@ namespace BrarovoExport.Core
 
 		private string GetExportHeader(List<DocumentPreviewItemInfo> headersInfo)
 		{
-			return string.Join(";", headersInfo.Select(i => i.Name).ToArray());
+			return string.Join(CsvRazd, headersInfo.Select(i => i.Name).ToArray());
 		}
 	}
 }

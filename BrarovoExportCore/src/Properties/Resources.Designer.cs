@@ -73,9 +73,9 @@ namespace BrarovoExport.Core.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на Не удалось выгрузить данные в файл {0}.
         /// </summary>
-        internal static string UnabaleToExportToFileErrorMEssage {
+        internal static string UnableToExportToFileErrorMessage {
             get {
-                return ResourceManager.GetString("UnabaleToExportToFileErrorMEssage", resourceCulture);
+                return ResourceManager.GetString("UnableToExportToFileErrorMessage", resourceCulture);
             }
         }
 
