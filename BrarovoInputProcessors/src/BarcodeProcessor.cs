@@ -52,17 +52,17 @@ namespace Brarovo.Input.Processors
          {
              Log.Info("Configurate");
              ClearDrivers();
-             foreach (var b in config.OPOSBarcodeScanerName ?? new List<string>())
+             foreach (var scannerName in config.OPOSBarcodeScanerName ?? new List<string>())
              {
-                 BarcodeOPOSDriver driver = new BarcodeOPOSDriver(b);
+                 BarcodeOPOSDriver driver = new BarcodeOPOSDriver(scannerName);
                  driver.BarcodeScanned += driver_BarcodeScanned;
                  driver.ScanerError += driver_ScanerError;
                  drivers.Add(driver);
                  Log.Info("Add Driver " + driver.Name);
              }
-             foreach (var c in config.ComBarcodeScanerPort ?? new List<string>())
+             foreach (var comPort in config.ComBarcodeScanerPort ?? new List<string>())
              {
-                 BarcodeComDriver driver = new BarcodeComDriver(c);
+                 BarcodeComDriver driver = new BarcodeComDriver(comPort);
                  driver.CardRollStarted += driver_CardRollStarted;
                  driver.CardRollCompleted += driver_CardRollCompleted;
                  driver.CardRollFailed += driver_CardRollFailed;

@@ -46,10 +46,9 @@ namespace Brarovo.Input.Processors
         /// </summary>
         public static bool IsAbortKey(IntPtr key)
         {
-            var isAbort = !char.IsLetterOrDigit((char)(int)key) &&
-                (int)key != 13 && (int)key != 187 && // 187 is special key on multi-track cards 
-                (int)key != 16 && (int)key != 191 && (int)key != 188 && (int)key != 190;
-            return isAbort;
+            return !char.IsLetterOrDigit((char)(int)key) &&
+                (int)key != WinApi.VK_RETURN && (int)key != 187 && // 187 is special key on multi-track cards 
+                (int)key != WinApi.VK_SHIFT && (int)key != 191 && (int)key != 188 && (int)key != 190;
         }
 
         protected bool IsAcceptableTrack2Char(char buffer)

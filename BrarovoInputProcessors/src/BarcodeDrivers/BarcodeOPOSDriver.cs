@@ -57,8 +57,7 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
                 return;
             }
             ClearData();
-            int resultCode = 0;
-            resultCode = iDriver.Open(Name);
+            int resultCode = iDriver.Open(Name);
             if (resultCode != OposSuccess)
             {
                 Log.Error("Cannot open driver result=" + resultCode);
@@ -86,7 +85,7 @@ namespace Brarovo.Input.Processors.BarcodeDrivers
 
         void driver_DataEvent(int status)
         {
-            string data = (string)iDriver.ScanData.Clone();
+            string data = iDriver.ScanData;
             Log.Info("scanData=" + data);
             OnBarcodeScanned(String.Format(@"<OPOSDriver name=""{0}""/>", Name), data);
             iDriver.DataEventEnabled = true;
